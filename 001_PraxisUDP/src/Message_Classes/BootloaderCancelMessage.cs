@@ -1,0 +1,14 @@
+using ZalleLor.Global;
+
+namespace Libs.PraxisUDP.Messages
+{
+    [PraxisMessageTypeAttribute(PraxisMessageType.MG_ES_MT_BOOTLOADER_CANCEL)]
+    public class BootloaderCancelMessage : PraxisMessage
+    {
+        public BootloaderCancelMessage()
+        {
+            Length = 4;
+            MessageID = PraxisMessageType.MG_ES_MT_BOOTLOADER_CANCEL;
+        }
+    }
+}

@@ -1,0 +1,14 @@
+using ZalleLor.Global;
+
+namespace Libs.PraxisUDP.Messages
+{
+    [PraxisMessageTypeAttribute(PraxisMessageType.MG_ES_MT_DOWNLOAD_END)]
+    public class DownloadEndMessage : PraxisMessage
+    {
+        public DownloadEndMessage()
+        {
+            Length = 4;
+            MessageID = PraxisMessageType.MG_ES_MT_DOWNLOAD_END;
+        }
+    }
+}

@@ -1,0 +1,109 @@
+namespace Libs.PraxisUDP.Messages
+{
+    public enum PraxisMessageType : ushort
+    {
+        MG_ES_MT_CHANNELDATA = 0x81,
+
+        MG_ES_MT_LIFECHECK = 0x82,
+
+        MG_ES_MT_CHANNEL_ACK_STATUS_VALUE = 0x83,
+
+        MG_ES_MT_DATETIME = 0x84,
+
+        MG_ES_MT_TYPE_AND_CRC = 0x85,
+
+        MG_ES_MT_XPROC_PERFORMANCE = 0x86,
+
+        MG_ES_MT_DELTATIME = 0x87,
+
+        MG_ES_MT_STOPHORN = 0x88,
+
+        MG_ES_MT_FMF_CRC = 0x89,
+
+        MG_ES_MT_TYPE = 0x8a,
+
+        MG_ES_MT_APP_CRC = 0x8b,
+
+        MG_ES_MT_FILE_CRC = 0x8c,
+
+        MG_ES_MT_BSP_DETECTED_TYPE = 0x8d,
+
+        MG_ES_MT_WORKSORDER_TYPE = 0x8e,
+
+        MG_ES_MT_COPYPROTECT = 0x8f,
+
+        MG_ES_MT_SERVER_ACKNOWLEDGE = 0x90,
+
+        MG_ES_MT_SERVER_SHORT_CHANNELUPDATE_REQ = 0x91,
+
+        MG_ES_MT_SERVER_SHORT_CHANNELUPDATE_RESP = 0x92,
+
+        MG_ES_MT_SERVER_LONG_CHANNELUPDATE_REQ = 0x93,
+
+        MG_ES_MT_SERVER_LONG_CHANNELUPDATE_RESP = 0x94,
+
+        MG_ES_MT_ALARMLIST_COUNT_REQ = 0x95,
+
+        MG_ES_MT_ALARMLIST_COUNT_RESP = 0x96,
+
+        MG_ES_MT_ALARMLIST_CHANNELS_REQ = 0x97,
+
+        MG_ES_MT_ALARMLIST_CHANNELS_RESP = 0x98,
+
+        MG_ES_MT_STOPHORNSERVER = 0xA0,
+
+        MG_ES_MT_TFT_EAS_GENERAL_REQ = 0xA1,
+
+        MG_ES_MT_TFT_EAS_GENERAL_RESP = 0xA2,
+
+        MG_ES_MT_TFT_EAS_GROUP_BUTTONS_REQ = 0xA3,
+
+        MG_ES_MT_TFT_EAS_GROUP_BUTTONS_RESP = 0xA4,
+
+        MG_ES_MT_TFT_EAS_GROUP_REQ = 0xA5,
+
+        MG_ES_MT_TFT_EAS_GROUP_RESP = 0xA6,
+
+        MG_ES_MT_PAL1131XP2XPCOMM = 0xB0,
+
+        MG_ES_MT_CONTROL = 0xC0,
+
+        MG_ES_MT_DOWNLOAD_START = 0xC1,
+
+        MG_ES_MT_DOWNLOAD_END = 0xC2,
+
+        MG_ES_MT_RESET = 0xC3,
+
+        MG_ES_MT_REQUEST_DIAG = 0xD0,
+
+        MG_ES_MT_RESET_DIAG = 0xD1,
+
+        MG_ES_MT_RESPONSE_DIAG = 0xD2,
+
+        MG_ES_MT_XP_DIAGNOSTIC = 0xD3,
+
+        MG_ES_MT_XPE_DIAGCOUNTER = 0xD4,
+
+        MG_ES_MT_EAS_TXT = 0xF0,
+
+        MG_ES_MT_EAS_KEY = 0xF1,
+
+        MG_ES_MT_EAS_OUTP = 0xF2,
+
+        MG_ES_MT_EAS_DIMM = 0xF3,
+
+        MG_ES_MT_EAS_INP = 0xF4,
+
+        MG_ES_MT_EAS_TXTWIDE = 0xF5,
+
+        MG_ES_MT_BOOTLOADER_ACK = 0xF6,
+
+        MG_ES_MT_BOOTLOADER_CANCEL = 0xF7,
+
+        MG_ES_MT_XP_LIFECHECK = 0xF8,
+
+        MG_ES_MT_PAL1131_RETAIN_VALUE = 0xF9,
+
+        MG_ES_MT_PAL1131R_SYMBOL = 0x100,
+    }
+}

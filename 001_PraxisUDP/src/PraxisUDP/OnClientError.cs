@@ -1,0 +1,3 @@
+using System.Net.Sockets;
+
+public delegate void OnClientError(SocketError error);

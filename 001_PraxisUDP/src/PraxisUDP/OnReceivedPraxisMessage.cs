@@ -1,0 +1,4 @@
+using Libs.PraxisUDP.Messages;
+using MegaGuard.Global;
+
+public delegate void OnReceivedPraxisMessage(MGAddress sender, PraxisUDPMessage message);

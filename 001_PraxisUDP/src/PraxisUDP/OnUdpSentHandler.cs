@@ -1,0 +1,6 @@
+using System.Net;
+
+namespace Libs.PraxisUDP
+{
+    public delegate void OnUdpSentHandler(EndPoint endpoint, long sent);
+}

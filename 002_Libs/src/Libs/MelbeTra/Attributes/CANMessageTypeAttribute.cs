@@ -1,0 +1,15 @@
+using System;
+
+namespace Libs.MelbeTra
+{
+    [AttributeUsage(AttributeTargets.Class)]
+    public class CANMessageTypeAttribute : System.Attribute
+    {
+        public CANMessageTypeAttribute(CANMessageType value)
+        {
+            Value = value;
+        }
+
+        public CANMessageType Value { get; set; }
+    }
+}

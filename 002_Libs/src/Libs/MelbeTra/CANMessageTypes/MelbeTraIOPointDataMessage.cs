@@ -1,0 +1,11 @@
+namespace Libs.MelbeTra.Messages
+{
+    [CANMessageType(CANMessageType.IOPointData)]
+    public class MelbeTraIOPointDataMessage : MelbeTraIOPointDataSafeMessage
+    {
+        public MelbeTraIOPointDataMessage() : base()
+        {
+            MessageType = CANMessageType.IOPointData;
+        }
+    }
+}

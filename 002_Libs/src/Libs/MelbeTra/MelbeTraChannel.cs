@@ -1,0 +1,128 @@
+using Libs.CAN;
+using Libs.MelbeTra.Messages;
+using Libs.PraxisLogger;
+using MegaGuard.Global;
+using System;
+using System.Collections.Concurrent;
+using System.Threading;
+using System.Threading.Tasks;
+
+namespace Libs.MelbeTra
+{
+    public class MelbeTraChannel : IMelbeTraChannel
+    {
+        public event MelbeTraReceivedMessage MelbeTraReceivedMessageEvent;
+
+        private TransactionIDManager transactionIDManager;
+        private ICANChannel canChannel;
+        private IPraxisLogger praxisLogger;
+        private MelbeTraRequestManager requestManager;
+
+        public MelbeTraChannel(ICANChannel canChannel, IPraxisLogger praxisLogger)
+        {
+            this.praxisLogger = praxisLogger;
+            this.canChannel = canChannel;
+
+            if (canChannel != null)
+            {
+                transactionIDManager = new TransactionIDManager();
+                requestManager = new MelbeTraRequestManager(canChannel);
+                Task.Run(() => { StartListen(); });
+            }
+        }
+
+        public void TransmitAsync(MelbeTraMessage message, MelbeTraRequestCompleted callback = null, int timeout = int.MaxValue)
+        {
+            // Se o tipo de mensagem for IO_POINTDATA_SAFE, devemos setar o ID da transação nos parametros.
+            if (message is MelbeTraIOPointDataSafeMessage)
+            {
+                message.Parameters = transactionIDManager.GetNext(message.BoardPosition);
+            }
+
+            if (message.IsRequest)
+            {
+                requestManager?.SendRequest(message, callback, timeout);
+                Libs.PraxisLogger.PraxisLogger.Instance.Debug(message.ToString());
+                return;
+            }
+
+            canChannel?.Transmit(message.ToFrame());
+            if (callback != null)
+            {
+                callback(null);
+            }
+
+            Libs.PraxisLogger.PraxisLogger.Instance.Debug(message.ToString());
+        }
+
+        public object Transmit(MelbeTraMessage message, int timeout = int.MaxValue)
+        {
+            AutoResetEvent waitFinishedEvent = new AutoResetEvent(false);
+
+            // Se o tipo de mensagem for IO_POINTDATA_SAFE, devemos setar o ID da transação nos parametros.
+            if (message is MelbeTraIOPointDataSafeMessage)
+            {
+                message.Parameters = transactionIDManager.GetNext(message.BoardPosition);
+            }
+
+            if (message.IsRequest)
+            {
+                MelbeTraRequest result = null;
+                requestManager?.SendRequest(message, (sender =>
+                {
+                    result = sender;
+
+                    waitFinishedEvent.Set();
+                }), timeout: timeout);
+                waitFinishedEvent.WaitOne();
+
+                return result;
+            }
+
+            return canChannel?.Transmit(message.ToFrame());
+        }
+
+        public void CancelRequests(int boardNr)
+        {
+            requestManager?.CancelRequests(boardNr);
+        }
+
+        private void StartListen()
+        {
+            while (true)
+            {
+                Frame receivedFrame = null;
+                canChannel.Receive(out receivedFrame);
+
+                if (receivedFrame != null)
+                {
+                    MelbeTraMessage praxisReceivedFrame;
+                    try
+                    {
+                        praxisReceivedFrame = MelbeTraMessage.FromCANFrame(receivedFrame);
+                    }
+                    catch (Exception ex)
+                    {
+                        Libs.PraxisLogger.PraxisLogger.Instance.Debug(ex.Message);
+                        continue;
+                    }
+
+                    // Faz com que exista somente 8 placas na aplicação.
+                    if (praxisReceivedFrame.BoardPosition >= 8)
+                    {
+                        continue;
+                    }
+
+                    if (praxisReceivedFrame is MelbeTraReplyMessage)
+                    {
+                        requestManager.ReceivedReply(praxisReceivedFrame as MelbeTraReplyMessage);
+                    }
+                    else
+                    {
+                        MelbeTraReceivedMessageEvent?.Invoke(praxisReceivedFrame);
+                    }
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,16 @@
+using Libs.MelbeTra.Messages;
+using System;
+
+namespace Libs.MelbeTra
+{
+    public interface IMelbeTraChannel
+    {
+        event MelbeTraReceivedMessage MelbeTraReceivedMessageEvent;
+        void TransmitAsync(MelbeTraMessage message, MelbeTraRequestCompleted callback = null, int timeout = System.Int32.MaxValue);
+        object Transmit(MelbeTraMessage message, int timeout = System.Int32.MaxValue);
+        void CancelRequests(int boardNr);
+    }
+
+    public delegate void MelbeTraReceivedMessage(MelbeTraMessage receivedMessage);
+    public delegate void MelbeTraRequestCompleted(Messages.MelbeTraRequest request);
+}
