@@ -1,4 +1,4 @@
-using ZalleLor.Global;
+using MegaGuard.Global;
 
 namespace Libs.PraxisUDP.Messages
 {

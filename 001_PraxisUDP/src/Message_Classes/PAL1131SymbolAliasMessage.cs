@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
-using ZalleLor.Global;
+using MegaGuard.Global;
 
 namespace Libs.PraxisUDP.Messages
 {

@@ -1,4 +1,4 @@
-using ZalleLor.Global;
+using MegaGuard.Global;
 using System.Collections.Generic;
 
 namespace Libs.PraxisUDP.Messages

@@ -2,6 +2,7 @@ using Libs.UDP;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
+using UdpClient = Libs.UDP.UdpClient;
 
 namespace Libs.PraxisUDP
 {

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using ZalleLor.Global;
+using MegaGuard.Global;
 
 namespace Libs.PraxisUDP
 {

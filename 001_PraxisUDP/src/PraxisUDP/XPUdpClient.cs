@@ -1,7 +1,7 @@
 using Libs.PraxisLogger;
 using Libs.PraxisUDP.Messages;
 using Libs.UDP;
-using ZalleLor.Global;
+using MegaGuard.Global;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -28,7 +28,7 @@ namespace Libs.PraxisUDP
         public XPUdpClient(byte xpNumber, int udpPort = UDP_PORT)
         {
             this.xpNumber = xpNumber;
-            ClientIPAdrress = IPAddress.Parse($"192.168.1.{xpNumber}");
+            ClientIPAdrress = ((MGAddress)xpNumber).MgAddressToIp();
             this.tranIDManager = new TransactionIDManager();
             this.clients = new Dictionary<int, PraxisUdpClient>();
 
