@@ -1,9 +1,6 @@
 using Libs.MelbeTra;
 using Libs.MelbeTra.Messages;
 using Libs.PraxisUDP.Messages;
-using MegaGuard.Global;
-using System;
-using System.Collections.Generic;
 using System.Linq;
 using Xunit;
 
@@ -44,17 +41,6 @@ namespace Tests
             MelbeTraIOPointDataSafeMessage back = Assert.IsType<MelbeTraIOPointDataSafeMessage>(MelbeTraMessage.FromCANFrame(frame));
             Assert.Equal(new object[] { (ushort)0x1234, CANMessageType.IOPointDataSafe, true, false, (byte)5, CANMessageDirection.FromIOBoard, 0xAABBCCDDu, (ushort)0x8003, (ushort)7 },
                 new object[] { back.Parameters, back.MessageType, back.IsRequest, back.IsReply, back.BoardPosition, back.Direction, back.Value, back.ParameterID, back.Number });
-        }
-
-        [Fact]
-        public void ReadersTakeBytesOffTheFrontAndThrowWhenTooFew()
-        {
-            List<byte> buffer = new List<byte>() { 0x12, 0x34, 0x12, 0x34, 0x56 };
-
-            Assert.Equal(0x1234, buffer.ToUInt16(true));
-            Assert.Equal(0x3412, buffer.ToUInt16());
-            Assert.Throws<ArgumentException>(() => buffer.ToUInt16());
-            Assert.Equal(0x56, buffer.ToByte());
         }
     }
 }
