@@ -50,10 +50,18 @@ namespace Libs.PraxisUDP.Messages
             set;
         }
 
+        private byte[] memBlock;
         public byte[] MemBlock
         {
-            get;
-            set;
+            get
+            {
+                return memBlock;
+            }
+            set
+            {
+                memBlock = value;
+                Length = (ushort)(16 + memBlock.Length);
+            }
         }
 
         public uint MemAddr

@@ -9,7 +9,7 @@ namespace Libs.PraxisUDP.Messages
         public DateTimeMessage()
         {
             MessageID = PraxisMessageType.MG_ES_MT_DATETIME;
-            Length = 10;
+            Length = 6;
         }
         public ushort Date
         {

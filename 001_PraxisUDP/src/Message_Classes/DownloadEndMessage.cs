@@ -7,7 +7,7 @@ namespace Libs.PraxisUDP.Messages
     {
         public DownloadEndMessage()
         {
-            Length = 4;
+            Length = 0;
             MessageID = PraxisMessageType.MG_ES_MT_DOWNLOAD_END;
         }
     }

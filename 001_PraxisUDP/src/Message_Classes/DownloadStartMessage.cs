@@ -8,7 +8,7 @@ namespace Libs.PraxisUDP.Messages
         public DownloadStartMessage()
         {
             MessageID = PraxisMessageType.MG_ES_MT_DOWNLOAD_START;
-            Length = 4;
+            Length = 0;
         }
     }
 }

@@ -70,6 +70,7 @@ namespace Libs.PraxisUDP.Messages
 
             this.Address = PraxisConverter.ToUInt32(buffer, false);
             this.Size = PraxisConverter.ToUInt16(buffer, false);
+            this.Payload = PraxisConverter.ToByteArray(buffer, Size);
         }
 
         public override byte[] ToBytes()

@@ -40,7 +40,7 @@ namespace Libs.PraxisUDP.Messages
                 }
                 dataBytes = value;
                 DataSize = (ushort)dataBytes.Length;
-                Length = (ushort)(this.dataBytes.Length + sizeof(uint) + 6);
+                Length = (ushort)(this.dataBytes.Length + sizeof(uint) + sizeof(ushort));
             }
         }
 
