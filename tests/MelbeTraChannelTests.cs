@@ -24,11 +24,22 @@ namespace Tests
         }
     }
 
-    public class MelbeTraChannelTests
+    public class MelbeTraChannelTests : IPraxisLogger
     {
+        private static BlockingCollection<string> log = new BlockingCollection<string>();
         private static CANBus bus = new CANBus();
         private static ICANChannel board = bus.Attach();
-        private static MelbeTraChannel channel = new MelbeTraChannel(bus.Attach(), PraxisLogger.Instance);
+        private static MelbeTraChannel channel = new MelbeTraChannel(bus.Attach(), new MelbeTraChannelTests());
+
+        public void Debug(string message)
+        {
+            log.Add(message);
+        }
+
+        public void Error(string message)
+        {
+            log.Add(message);
+        }
 
         [Fact]
         public void SendToBoardPutsOneFrameOnTheBus()
@@ -82,6 +93,7 @@ namespace Tests
                 Assert.Equal(message.ToFrame().Id, arrived.ToFrame().Id);
                 Assert.Equal(message.ToFrame().Data, arrived.ToFrame().Data);
             }
+            Assert.Contains("Invalid message", log);
             channel.MelbeTraReceivedMessageEvent -= handler;
         }
 

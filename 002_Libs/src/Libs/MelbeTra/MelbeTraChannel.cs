@@ -42,7 +42,7 @@ namespace Libs.MelbeTra
             if (message.IsRequest)
             {
                 requestManager?.SendRequest(message, callback, timeout);
-                Libs.PraxisLogger.PraxisLogger.Instance.Debug(message.ToString());
+                praxisLogger.Debug(message.ToString());
                 return;
             }
 
@@ -52,7 +52,7 @@ namespace Libs.MelbeTra
                 callback(null);
             }
 
-            Libs.PraxisLogger.PraxisLogger.Instance.Debug(message.ToString());
+            praxisLogger.Debug(message.ToString());
         }
 
         public object Transmit(MelbeTraMessage message, int timeout = int.MaxValue)
@@ -103,7 +103,7 @@ namespace Libs.MelbeTra
                     }
                     catch (Exception ex)
                     {
-                        Libs.PraxisLogger.PraxisLogger.Instance.Debug(ex.Message);
+                        praxisLogger.Debug(ex.Message);
                         continue;
                     }
 
