@@ -23,7 +23,13 @@ namespace Libs.UDP
         {
         }
 
-        public bool IsConnected { get; private set; }
+        public bool IsConnected
+        {
+            get
+            {
+                return Socket != null;
+            }
+        }
 
         /// <summary>
         /// The local interface on which the client joins multicast groups.
@@ -44,7 +50,6 @@ namespace Libs.UDP
         public void Connect()
         {
             Bind(multicast ? Endpoint : new IPEndPoint(IPAddress.Any, 0), multicast);
-            IsConnected = true;
             OnConnected();
         }
 
@@ -53,7 +58,6 @@ namespace Libs.UDP
             Socket socket = Socket;
             Socket = null;
             socket.Close();
-            IsConnected = false;
             OnDisconnected();
         }
 
