@@ -3,7 +3,9 @@ using Libs.MelbeTra;
 using Libs.MelbeTra.Messages;
 using Libs.PraxisLogger;
 using Stubs;
+using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.Threading.Tasks;
 using Xunit;
 
@@ -161,6 +163,36 @@ namespace Tests
             MelbeTraRequest cancelled;
             Assert.True(completed.TryTake(out cancelled, 5000));
             Assert.Equal(CompleteReason.CANCEL_REQUEST_AFTER_SENT_TO_BUS, cancelled.Status);
+        }
+
+        [Fact]
+        public void SameTransactionTwiceIsRefusedAndTheFirstStillEnds()
+        {
+            CANBus ownBus = new CANBus();
+            ownBus.Attach();
+            MelbeTraChannel own = new MelbeTraChannel(ownBus.Attach(), PraxisLogger.Instance);
+            BlockingCollection<MelbeTraRequest> completed = new BlockingCollection<MelbeTraRequest>();
+            own.TransmitAsync(new MelbeTraKeepAliveMessage() { Parameters = 7, IsRequest = true }, request => completed.Add(request), 300);
+
+            Assert.Throws<ArgumentException>(() => own.TransmitAsync(new MelbeTraKeepAliveMessage() { Parameters = 7, IsRequest = true }));
+
+            MelbeTraRequest first;
+            Assert.True(completed.TryTake(out first, 5000));
+            Assert.Equal(CompleteReason.ACK_TIMEOUT, first.Status);
+        }
+
+        [Fact]
+        public void ChannelWithoutCANReturnsAtOnce()
+        {
+            MelbeTraChannel offline = new MelbeTraChannel(null, PraxisLogger.Instance);
+            List<object> callbacks = new List<object>();
+
+            Task<object> request = Task.Run(() => offline.Transmit(new MelbeTraKeepAliveMessage() { IsRequest = true }));
+            Assert.True(request.Wait(5000));
+            Assert.Null(request.Result);
+            Assert.Null(offline.Transmit(Request(1)));
+            offline.TransmitAsync(Request(1), sent => callbacks.Add((object)sent ?? "null"));
+            Assert.Equal(new object[] { "null" }, callbacks);
         }
 
         [Fact]

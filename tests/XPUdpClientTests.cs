@@ -8,6 +8,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace Tests
@@ -88,6 +89,17 @@ namespace Tests
                 Assert.Equal(Enumerable.Range(0, 400), values);
                 Assert.True(datagrams > 1);
             }
+        }
+
+        [Fact]
+        public void MessageLargerThanADatagramIsRefused()
+        {
+            XPUdpClient xp1 = new XPUdpClient(1, 47107);
+            PraxisMessage large = new PAL1131XP2XPComm() { MemBlock = new byte[PraxisUDPMessage.MAX_PRX_PAYLOAD] };
+
+            Assert.Throws<ArgumentException>(() => xp1.Send((MGAddress)2, large, 47107));
+            Task<long> list = Task.Run(() => xp1.Send((MGAddress)2, new List<PraxisMessage>() { new XPLifeCheckMessage(), large }, 47107));
+            Assert.Throws<AggregateException>(() => list.Wait(5000));
         }
 
         [Fact]

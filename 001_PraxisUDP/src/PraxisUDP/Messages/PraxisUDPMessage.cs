@@ -94,6 +94,11 @@ namespace Libs.PraxisUDP.Messages
 
             PraxisMessageGroup mg = PraxisMessageGroup.FromPraxisMessage(message, MAX_PRX_PAYLOAD - 5 - Result.PraxisLength);
 
+            if (mg == null)
+            {
+                throw new ArgumentException("Message does not fit in a Praxis UDP message");
+            }
+
             Result.PraxisMessageGroups.Add(mg);
             Result.Length += mg.Length;
 
@@ -117,6 +122,11 @@ namespace Libs.PraxisUDP.Messages
                 {
                     prxUDP.PraxisMessageGroups.Add(mg);
                     prxUDP.Length += mg.Length;
+                }
+
+                if (prxUDP.PraxisMessageGroups.Count == 0)
+                {
+                    throw new ArgumentException("Message does not fit in a Praxis UDP message");
                 }
 
                 Result.Add(prxUDP);

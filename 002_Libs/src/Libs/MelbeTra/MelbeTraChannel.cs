@@ -22,10 +22,10 @@ namespace Libs.MelbeTra
         {
             this.praxisLogger = praxisLogger;
             this.canChannel = canChannel;
+            transactionIDManager = new TransactionIDManager();
 
             if (canChannel != null)
             {
-                transactionIDManager = new TransactionIDManager();
                 requestManager = new MelbeTraRequestManager(canChannel);
                 Task.Run(() => { StartListen(); });
             }
@@ -39,7 +39,7 @@ namespace Libs.MelbeTra
                 message.Parameters = transactionIDManager.GetNext(message.BoardPosition);
             }
 
-            if (message.IsRequest)
+            if (message.IsRequest && requestManager != null)
             {
                 requestManager?.SendRequest(message, callback, timeout);
                 praxisLogger.Debug(message.ToString());
@@ -65,7 +65,7 @@ namespace Libs.MelbeTra
                 message.Parameters = transactionIDManager.GetNext(message.BoardPosition);
             }
 
-            if (message.IsRequest)
+            if (message.IsRequest && requestManager != null)
             {
                 MelbeTraRequest result = null;
                 requestManager?.SendRequest(message, (sender =>

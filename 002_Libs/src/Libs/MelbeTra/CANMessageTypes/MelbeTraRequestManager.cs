@@ -44,8 +44,14 @@ namespace Libs.MelbeTra.Messages
             }), timeout);
 
             requestsMutex.WaitOne();
-            requests[message.BoardPosition].Add(message.Parameters, request);
-            requestsMutex.ReleaseMutex();
+            try
+            {
+                requests[message.BoardPosition].Add(message.Parameters, request);
+            }
+            finally
+            {
+                requestsMutex.ReleaseMutex();
+            }
             request.Start();
         }
 
@@ -78,10 +84,12 @@ namespace Libs.MelbeTra.Messages
                 return;
             }
 
+            requestsMutex.WaitOne();
             foreach (var request in requests[boardNr])
             {
                 request.Value.Cancel();
             }
+            requestsMutex.ReleaseMutex();
         }
     }
 }
