@@ -99,7 +99,7 @@ namespace Tests
 
             Assert.Throws<ArgumentException>(() => xp1.Send((MGAddress)2, large, 47107));
             Task<long> list = Task.Run(() => xp1.Send((MGAddress)2, new List<PraxisMessage>() { new XPLifeCheckMessage(), large }, 47107));
-            Assert.Throws<AggregateException>(() => list.Wait(5000));
+            Assert.IsType<ArgumentException>(Assert.Throws<AggregateException>(() => list.Wait(5000)).InnerException);
         }
 
         [Fact]

@@ -41,7 +41,7 @@ namespace Libs.MelbeTra
 
             if (message.IsRequest && requestManager != null)
             {
-                requestManager?.SendRequest(message, callback, timeout);
+                requestManager.SendRequest(message, callback, timeout);
                 praxisLogger.Debug(message.ToString());
                 return;
             }
@@ -68,7 +68,7 @@ namespace Libs.MelbeTra
             if (message.IsRequest && requestManager != null)
             {
                 MelbeTraRequest result = null;
-                requestManager?.SendRequest(message, (sender =>
+                requestManager.SendRequest(message, (sender =>
                 {
                     result = sender;
 
