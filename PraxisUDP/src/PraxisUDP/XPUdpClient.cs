@@ -12,7 +12,7 @@ namespace Libs.PraxisUDP
 {
     public class XPUdpClient : IXPUdpClient
     {
-        IPAddress ClientIPAdrress;
+        IPAddress ClientIPAddress;
 
         private const int UDP_PORT = 502;
 
@@ -28,11 +28,11 @@ namespace Libs.PraxisUDP
         public XPUdpClient(byte xpNumber, int udpPort = UDP_PORT)
         {
             this.xpNumber = xpNumber;
-            ClientIPAdrress = ((MGAddress)xpNumber).MgAddressToIp();
+            ClientIPAddress = ((MGAddress)xpNumber).MgAddressToIp();
             this.tranIDManager = new TransactionIDManager();
             this.clients = new Dictionary<int, PraxisUdpClient>();
 
-            server = new PraxisUdpServer(ClientIPAdrress, udpPort);
+            server = new PraxisUdpServer(ClientIPAddress, udpPort);
             server.OptionReuseAddress = true;
             server.OnUdpError += (error) =>
             {
@@ -107,7 +107,7 @@ namespace Libs.PraxisUDP
             {
                 PraxisUdpClient newClient = new PraxisUdpClient(IPAddress.Any, port);
                 clients.Add(port, newClient);
-                newClient.SetBindIPAddress(ClientIPAdrress);
+                newClient.SetBindIPAddress(ClientIPAddress);
                 newClient.OnUdpError += (error) =>
                 {
                     OnClientError?.Invoke(error);
@@ -126,7 +126,7 @@ namespace Libs.PraxisUDP
             {
                 PraxisUdpClient newClient = new PraxisUdpClient(IPAddress.Any, port);
                 clients.Add(port, newClient);
-                newClient.SetBindIPAddress(ClientIPAdrress);
+                newClient.SetBindIPAddress(ClientIPAddress);
                 newClient.OnUdpError += (error) =>
                 {
                     OnClientError?.Invoke(error);
@@ -170,9 +170,9 @@ namespace Libs.PraxisUDP
             
             List<byte> bytes = buffer.Take((int)size).ToList();
 
-            MGAddress destination = (endpoint as IPEndPoint).Address.IpToMGAddress();
+            MGAddress sender = (endpoint as IPEndPoint).Address.IpToMGAddress();
 
-            PraxisLogger.PraxisLogger.Instance.Debug($"Received: {destination} -> {(MGAddress)xpNumber}: {string.Join(", ", bytes)}");
+            PraxisLogger.PraxisLogger.Instance.Debug($"Received: {sender} -> {(MGAddress)xpNumber}: {string.Join(", ", bytes)}");
 
             PraxisUDPMessage message = null;
 
@@ -188,7 +188,7 @@ namespace Libs.PraxisUDP
 
             if(message != null)
             {
-                OnMessageReceived?.Invoke(destination, message);
+                OnMessageReceived?.Invoke(sender, message);
             }
         }
     }

@@ -96,10 +96,10 @@ namespace Libs.MelbeTra
 
                 if (receivedFrame != null)
                 {
-                    MelbeTraMessage praxisReceivedFrame;
+                    MelbeTraMessage receivedMessage;
                     try
                     {
-                        praxisReceivedFrame = MelbeTraMessage.FromCANFrame(receivedFrame);
+                        receivedMessage = MelbeTraMessage.FromCANFrame(receivedFrame);
                     }
                     catch (Exception ex)
                     {
@@ -108,18 +108,18 @@ namespace Libs.MelbeTra
                     }
 
                     // Faz com que exista somente 8 placas na aplicação.
-                    if (praxisReceivedFrame.BoardPosition >= 8)
+                    if (receivedMessage.BoardPosition >= 8)
                     {
                         continue;
                     }
 
-                    if (praxisReceivedFrame is MelbeTraReplyMessage)
+                    if (receivedMessage is MelbeTraReplyMessage)
                     {
-                        requestManager.ReceivedReply(praxisReceivedFrame as MelbeTraReplyMessage);
+                        requestManager.ReceivedReply(receivedMessage as MelbeTraReplyMessage);
                     }
                     else
                     {
-                        MelbeTraReceivedMessageEvent?.Invoke(praxisReceivedFrame);
+                        MelbeTraReceivedMessageEvent?.Invoke(receivedMessage);
                     }
                 }
             }
