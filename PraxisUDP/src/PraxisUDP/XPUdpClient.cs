@@ -73,11 +73,9 @@ namespace Libs.PraxisUDP
         {
             IPEndPoint UDPEndpoint = new IPEndPoint(address.MgAddressToIp(), port);
 
-            IEnumerable<PraxisUDPMessage> pUdpMessages = PraxisUDPMessage.FromPraxisMessage(messages.ToList());
-
             long totalBytesSent = 0;
 
-            foreach (PraxisUDPMessage pUdpMessage in pUdpMessages)
+            foreach (PraxisUDPMessage pUdpMessage in PraxisUDPMessage.FromPraxisMessage(messages.ToList()))
             {
                 pUdpMessage.TransactionID = tranIDManager.GetNext(address);
                 pUdpMessage.UnitID = xpNumber;

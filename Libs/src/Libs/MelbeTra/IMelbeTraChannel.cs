@@ -6,11 +6,11 @@ namespace Libs.MelbeTra
     public interface IMelbeTraChannel
     {
         event MelbeTraReceivedMessage MelbeTraReceivedMessageEvent;
-        void TransmitAsync(MelbeTraMessage message, MelbeTraRequestCompleted callback = null, int timeout = System.Int32.MaxValue);
-        object Transmit(MelbeTraMessage message, int timeout = System.Int32.MaxValue);
+        void TransmitAsync(MelbeTraMessage message, MelbeTraRequestCompleted callback = null, int timeout = int.MaxValue);
+        object Transmit(MelbeTraMessage message, int timeout = int.MaxValue);
         void CancelRequests(int boardNr);
     }
 
     public delegate void MelbeTraReceivedMessage(MelbeTraMessage receivedMessage);
-    public delegate void MelbeTraRequestCompleted(Messages.MelbeTraRequest request);
+    public delegate void MelbeTraRequestCompleted(MelbeTraRequest request);
 }

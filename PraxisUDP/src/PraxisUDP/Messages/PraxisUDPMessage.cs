@@ -64,7 +64,7 @@ namespace Libs.PraxisUDP.Messages
         {
             PraxisUDPMessage Result = new PraxisUDPMessage();
 
-            if (buffer.Count < 7)
+            if (buffer.Count < MBAPHeader.Size)
             {
                 return null;
             }

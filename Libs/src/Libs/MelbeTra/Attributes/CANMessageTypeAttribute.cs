@@ -3,7 +3,7 @@ using System;
 namespace Libs.MelbeTra
 {
     [AttributeUsage(AttributeTargets.Class)]
-    public class CANMessageTypeAttribute : System.Attribute
+    public class CANMessageTypeAttribute : Attribute
     {
         public CANMessageTypeAttribute(CANMessageType value)
         {

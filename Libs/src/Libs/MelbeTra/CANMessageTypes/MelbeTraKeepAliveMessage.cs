@@ -61,12 +61,12 @@ namespace Libs.MelbeTra.Messages
         {
             ProcessorUsage = buffer.ToUInt16(false);
             var board = buffer.ToByte();
-            BootloaderMode = ((board & 0x01) == 0x01) ? true : false;
+            BootloaderMode = (board & 0x01) == 0x01;
             BoardType = (byte)(board >> 1);
             var capabilities = buffer.ToByte();
-            SafeIOPoints = ((capabilities & 0x01) == 0x01) ? true : false;
-            OneMegabitCAN = (((capabilities >> 1) & 0x01) == 0x01) ? true : false;
-            SupportDataTimeSyncronisation = (((capabilities >> 2) & 0x01) == 0x01) ? true : false;
+            SafeIOPoints = (capabilities & 0x01) == 0x01;
+            OneMegabitCAN = ((capabilities >> 1) & 0x01) == 0x01;
+            SupportDataTimeSyncronisation = ((capabilities >> 2) & 0x01) == 0x01;
             UpTimeHundredsOfMilliseconds = buffer.ToUInt32(false);
         }
 

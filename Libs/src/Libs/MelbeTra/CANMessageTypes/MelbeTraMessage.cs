@@ -9,8 +9,6 @@ namespace Libs.MelbeTra.Messages
 {
     public abstract class MelbeTraMessage
     {
-        private bool isRequest;
-
         public ushort Parameters { get; set; }
         public CANMessageType MessageType { get; protected set; }
         public bool IsReply { get; protected set; }
@@ -70,8 +68,8 @@ namespace Libs.MelbeTra.Messages
         {
             return new Frame()
             {
-                Id = (uint)(0x00 | Parameters | ((byte)MessageType << 16) | ((IsReply ? 0x01 : 0x00) << 20) | ((WantReply ? 0x01 : 0x00) << 21))
-            | ((uint)BoardPosition << 24) | ((uint)(byte)Direction << 27),
+                Id = (uint)(Parameters | ((byte)MessageType << 16) | ((IsReply ? 0x01 : 0x00) << 20) | ((WantReply ? 0x01 : 0x00) << 21))
+            | ((uint)BoardPosition << 24) | ((uint)Direction << 27),
                 Format = FrameFormat.Identifier,
                 Type = FrameType.Data,
                 Data = ToBytes().ToArray()
@@ -80,7 +78,7 @@ namespace Libs.MelbeTra.Messages
 
         public static MelbeTraMessage FromCANFrame(Frame frame)
         {
-            var type = (CANMessageType)(byte)frame.Id.ReadBits(16, 4);
+            var type = (CANMessageType)frame.Id.ReadBits(16, 4);
             var data = frame.Data.ToList();
 
             if (type == CANMessageType.IOPointDataSafe && data.Count == 2)
@@ -100,10 +98,10 @@ namespace Libs.MelbeTra.Messages
             {
                 message.Parameters = (ushort)frame.Id.ReadBits(0, 16);
                 message.MessageType = type;
-                message.IsReply = frame.Id.ReadBits(20, 1) == 1 ? true : false;
-                message.WantReply = frame.Id.ReadBits(21, 1) == 1 ? true : false;
+                message.IsReply = frame.Id.ReadBits(20, 1) == 1;
+                message.WantReply = frame.Id.ReadBits(21, 1) == 1;
                 message.BoardPosition = (byte)frame.Id.ReadBits(24, 3);
-                message.Direction = (CANMessageDirection)(byte)frame.Id.ReadBits(27, 1);
+                message.Direction = (CANMessageDirection)frame.Id.ReadBits(27, 1);
 
                 message.SetPropertiesFromBytes(data);
             }
